@@ -1,0 +1,7 @@
+namespace welmetix.Api
+{
+    public interface ICallback
+    {
+        void OnResponse<T>(T response);
+    }
+}

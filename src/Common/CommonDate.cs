@@ -1,0 +1,13 @@
+#nullable disable annotations
+
+namespace welmetix.Common
+{
+    public partial class CommonDate
+    {
+        public CommonDate()
+        {
+        }
+    }
+
+
+}
