@@ -1,6 +1,4 @@
 using welmetix.Common;
-using welmetix.Dialog;
-using welmetix.Lib;
 using welmetix.Utils;
 using HandyControl.Controls;
 using HandyControl.Tools;

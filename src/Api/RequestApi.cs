@@ -12,7 +12,7 @@ namespace welmetix.Api
         /// <summary>
         /// 开票记录
         /// </summary>
-        public static Task<JObject?> getBills(JObject param)
+        public static Task<JObject?> getBills(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1030&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "GetBills", param);
@@ -80,7 +80,7 @@ namespace welmetix.Api
         /// <summary>
         /// 退出登录
         /// </summary>
-        public static Task<JObject?> UserLogout(JObject param)
+        public static Task<JObject?> UserLogout(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1158&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, nameof(UserLogout), param);
@@ -89,7 +89,7 @@ namespace welmetix.Api
         /// <summary>
         /// 获取支付信息
         /// </summary>
-        public static Task<JObject?> getPaymentInfo(JObject param)
+        public static Task<JObject?> getPaymentInfo(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1117&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "GetPaymentInfo", param);
@@ -116,7 +116,7 @@ namespace welmetix.Api
         /// <summary>
         /// 获取产品列表
         /// </summary>
-        public static Task<JObject?> queryProductInfo(JObject param)
+        public static Task<JObject?> queryProductInfo(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1041&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "QueryProductInfo", param);
@@ -125,7 +125,7 @@ namespace welmetix.Api
         /// <summary>
         /// 优惠券检查
         /// </summary>
-        public static Task<JObject?> getCouponInfo(JObject param)
+        public static Task<JObject?> getCouponInfo(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1076&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "CouponInfo", param);
@@ -143,7 +143,7 @@ namespace welmetix.Api
         /// <summary>
         /// 启动灰度控制
         /// </summary>
-        public static Task<JObject?> GrayControl(JObject param)
+        public static Task<JObject?> GrayControl(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1017&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, nameof(GrayControl), param);
@@ -293,7 +293,7 @@ namespace welmetix.Api
         /// <summary>
         /// 获取类型
         /// </summary>
-        public static Task<JObject> getOfficeSampleType(JObject param)
+        public static Task<JObject> getOfficeSampleType(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1118&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "GetOfficeSampleType", param);
@@ -302,7 +302,7 @@ namespace welmetix.Api
         /// <summary>
         /// 获取案例
         /// </summary>
-        public static Task<JObject> getOfficeSamples(JObject param)
+        public static Task<JObject> getOfficeSamples(JObject param = null)
         {
             var url = $"{Common.APP.BaseUrl_data}/api.php?c=1119&v={Common.APP.Version}&t={Common.APP.TimeStamp}&a={Common.APP.AppId}&d={Common.APP.MachineId}";
             return Request.request(url, "GetOfficeSamples", param);

@@ -32,7 +32,7 @@ namespace welmetix.Common
                 JArray coupo = (JArray)ret["coupo"];
                 if (coupo != null && coupo.Count > 0)
                 {
-                    welmetix.APP.Coupon = coupo[0]["price"].ToString();
+                    welmetix.Common.APP.Coupon = coupo[0]["price"].ToString();
                 }
             }
         }

@@ -4,7 +4,6 @@
  * Every action runs on the UI thread through the application dispatcher.
  */
 using welmetix.Utils;
-using welmetix.WindowPage;
 using System;
 using System.Linq;
 using System.Windows;

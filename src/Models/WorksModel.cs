@@ -5,7 +5,6 @@
  * the UI, while every other field is a plain string whose later edits stay invisible to bound
  * controls.
  */
-using welmetix.WindowPage;
 using System.ComponentModel;
 
 namespace welmetix.Models

@@ -1,6 +1,5 @@
 using welmetix.Common;
 using welmetix.Utils;
-using welmetix.ViewModels;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,3 @@
-using welmetix.Windows;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,5 @@
 using welmetix.Api;
 using welmetix.Utils;
-using welmetix.Windows;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Windows;

@@ -12,7 +12,6 @@ using welmetix.Models;
 using welmetix.Common;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using welmetix.Api.Response;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Expression.Drawing.Core;
 namespace welmetix.Views
