@@ -72,29 +72,29 @@ namespace welmetix.Common
         public static string TimeStamp = Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalMilliseconds).ToString();
 
 
-        public static string BaseUrl_data = "https://biz.writer-api.example/ppt";
+        public static string BaseUrl_data = ServiceUrl("https://biz.writer-api.example/ppt");
 
-        public static string BaseUrl_mainData = "https://ser.voice-api.example/wintts/tts";
-        public static string Share_mainData = "https://ser.voice-api.example/share/share";
+        public static string BaseUrl_mainData = ServiceUrl("https://ser.voice-api.example/wintts/tts");
+        public static string Share_mainData = ServiceUrl("https://ser.voice-api.example/share/share");
 
 
         //广告
-        public static string BaseUrl_advertisement = "https://ser.voice-api.example/bizad/ad/winpyeEvent";
-        public static string BaseUrl_advertisement_360 = "https://ser.voice-api.example/bizad/ad/webDjsx/adEvent";
+        public static string BaseUrl_advertisement = ServiceUrl("https://ser.voice-api.example/bizad/ad/winpyeEvent");
+        public static string BaseUrl_advertisement_360 = ServiceUrl("https://ser.voice-api.example/bizad/ad/webDjsx/adEvent");
 
 
 
         //AI助手
-        public static string ChatUrl_ = "https://ser.writer-api.example/chat/api/";
-        public static string ChatUrl = "https://ser.writer-api.example/welmetix/api/";
+        public static string ChatUrl_ = ServiceUrl("https://ser.writer-api.example/chat/api/");
+        public static string ChatUrl = ServiceUrl("https://ser.writer-api.example/welmetix/api/");
 
         //文件格式转换
-        public static string FormatConvertUrl = "https://ser.writer-api.example/chat/api6/";
-        public static string PptTool = "http://203.0.113.10:8006/api6/";
+        public static string FormatConvertUrl = ServiceUrl("https://ser.writer-api.example/chat/api6/");
+        public static string PptTool = ServiceUrl("http://203.0.113.10:8006/api6/");
 
-        public static string PptWebUrl = "https://www.slides-site.example/newwinppt/";
+        public static string PptWebUrl = ServiceUrl("https://www.slides-site.example/newwinppt/");
 
-        public static string BaseUrl_appLogin = @"http://biz.writer-api.example/ppt/api.php";
+        public static string BaseUrl_appLogin = ServiceUrl(@"http://biz.writer-api.example/ppt/api.php");
         public static string PptWebUrl_ = "http://www.slides-site.example/";
         public static string PptWebUrl_download = "http://www.slides-site.example/downloads";
 
@@ -104,6 +104,16 @@ namespace welmetix.Common
         /// _reader is the only instance member; every other value here is shared through the type.
         /// </summary>
         public NAudio.Wave.MediaFoundationReader _reader;
+
+        /// <summary>
+        /// With the ServiceHost setting of the exe's .config (plain text, e.g. http://localhost:5080),
+        /// a service address keeps its path and takes that scheme and host; without it, it stays.
+        /// </summary>
+        internal static string ServiceUrl(string url)
+        {
+            string host = System.Configuration.ConfigurationManager.AppSettings["ServiceHost"];
+            return string.IsNullOrEmpty(host) ? url : host.TrimEnd('/') + new Uri(url).PathAndQuery;
+        }
 
         public static string WebViewRuntimeUrl = "https://go.microsoft.com/fwlink/p/?LinkId=2124703";
     }

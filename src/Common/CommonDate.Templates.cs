@@ -12,7 +12,7 @@ namespace welmetix.Common
 {
     public partial class CommonDate
     {
-        private const string templatePrefixUrl = "https://cdn.templates.example/ppt/";
+        private static readonly string templatePrefixUrl = APP.ServiceUrl("https://cdn.templates.example/ppt/");
 
         public static string templateDatas = JsonConvert.SerializeObject(new JArray(
             Template("101", "商务蓝调汇报.pptx", "1"),
