@@ -190,6 +190,12 @@ namespace welmetix
                 case "7":
                     this.frame.NavigationService.Navigate(works);
                     break;
+                case "8":
+                    this.frame.NavigationService.Navigate(yearEnd);
+                    break;
+                case "9":
+                    this.frame.NavigationService.Navigate(material);
+                    break;
             }
         }
         public void checkedMenu_1()
@@ -589,7 +595,7 @@ namespace welmetix
                     return;
                 }
                 var filename = saveDlg.FileName;
-                bmp1.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                bmp1.Save(filename, extension == "png" ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Jpeg);
                 MessageBox.Show("下载完成!");
             }
         }

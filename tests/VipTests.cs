@@ -23,6 +23,17 @@ namespace welmetix.Tests
         }
 
         [Fact]
+        public async Task Each_plan_has_the_index_of_its_own_list()
+        {
+            // VipView.ClickVip finds the chosen plan again as VipInfoModels[index].
+            var model = new VipViewModel();
+            await ServerFixture.WaitFor(() => model.VipLifeModels.Count == 1 && model.VipInfoModels.Count == 2);
+
+            Assert.Equal(new[] { 0, 1 }, model.VipInfoModels.Select(p => p.index));
+            Assert.Equal(0, model.VipLifeModels[0].index);
+        }
+
+        [Fact]
         public async Task An_order_is_recorded_and_stays_unpaid()
         {
             await ServerFixture.LogIn("13800000004");

@@ -22,8 +22,8 @@ namespace welmetix.Common
             Template("105", "清新绿植计划书.pptx", "16"),
             Template("106", "国风水墨述职.pptx", "32"),
             Template("107", "卡通开学班会.pptx", "64"),
-            Template("108", "医疗健康讲座.pptx", "128"),
-            Template("109", "党政红色党课.pptx", "256"),
+            Template("108", "党政红色党课.pptx", "128"),
+            Template("109", "医疗健康讲座.pptx", "256"),
             Template("110", "简约商务年终报告.pptx", "9"),
             Template("111", "科技教育培训.pptx", "6")));
 
@@ -35,8 +35,8 @@ namespace welmetix.Common
             Type("5", "16", "清新"),
             Type("6", "32", "国风"),
             Type("7", "64", "卡通"),
-            Type("8", "128", "医疗"),
-            Type("9", "256", "党政")));
+            Type("8", "128", "党政"),
+            Type("9", "256", "医疗")));
 
         public static string templateType1Datas = TemplatesOfType(1);
         public static string templateType2Datas = TemplatesOfType(2);

@@ -61,12 +61,12 @@ namespace welmetix.Common
                     int priceSaved = price - promotionPrice;
                     if (jobj["productId"].ToString().Equals("winppt.life"))
                     {
-                        VipLifeModels.Add(new VipInfoModel(i, jobj["title"].ToString(), jobj["productId"].ToString(), price + "", promotionPrice + "",
+                        VipLifeModels.Add(new VipInfoModel(VipLifeModels.Count, jobj["title"].ToString(), jobj["productId"].ToString(), price + "", promotionPrice + "",
                          jobj["quantity"].ToString(), jobj["subtitle"].ToString(), jobj["productType"].ToString(), isSelected, priceSaved + "", "0"));
                     }
                     else
                     {
-                        VipInfoModels.Add(new VipInfoModel(i, jobj["title"].ToString(), jobj["productId"].ToString(), "原价" + price, promotionPrice + "",
+                        VipInfoModels.Add(new VipInfoModel(VipInfoModels.Count, jobj["title"].ToString(), jobj["productId"].ToString(), "原价" + price, promotionPrice + "",
                         jobj["quantity"].ToString(), jobj["subtitle"].ToString(), jobj["productType"].ToString(), isSelected, priceSaved + "", "0"));
                     }
                 }

@@ -359,7 +359,7 @@ namespace welmetix.UserComponent
             selectVipIndex = info.index;
             ClickPay();
 
-            if (info.index == 0)
+            if (model.VipLifeModels.Contains(info))
             {
                 if (UserInfo.GetSettingString("vipendtime") == "0" || UserInfo.GetSettingString("userid") == "" || UserInfo.GetSettingString("userid") == null)
                 {

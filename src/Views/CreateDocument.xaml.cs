@@ -417,6 +417,7 @@ namespace welmetix.Views
                 requestParams.Add("templateId", templateId);
                 pptOutlineModelList.Clear();
                 JObject data = await RequestApi.submitAsyncPptTask(requestParams);
+                preCreating = false;
                 if (data["code"].ToString() == "200")
                 {
                     _mainWindow.checkedMenu_7();

@@ -730,7 +730,7 @@ namespace welmetix.Views
         /// <param name="e"></param>
         private void gaixiechengdu_4(object sender, RoutedEventArgs e)
         {
-            string content = (sender as RadioButton).Content.ToString();
+            gxcd = (sender as RadioButton).Tag.ToString();
         }
 
         /// <summary>
@@ -871,17 +871,16 @@ namespace welmetix.Views
         /// <param name="e"></param>
         private void TextChanged(object sender, TextChangedEventArgs e)
         {
-            string inputText = (sender as TextBox).Text;
+            TextBox wordage = sender as TextBox;
+            string inputText = wordage.Text;
             if (!IsNumericInput(inputText))
             {
-                wordage2.Text = "";
-                wordage5.Text = "";
+                wordage.Text = "";
                 return;
             }
             if (IsExceedsMaxValue(inputText))
             {
-                wordage2.Text = "2000";
-                wordage5.Text = "2000";
+                wordage.Text = "2000";
                 return;
             }
         }

@@ -133,7 +133,6 @@ namespace welmetix.Views
                 else
                 {
                     System.Windows.MessageBox.Show(codeMsg);
-                    return;
                 }
 
                 pptOutlineCreating = false;

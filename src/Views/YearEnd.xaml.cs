@@ -562,6 +562,7 @@ namespace welmetix.Views
                 JObject _result = await RequestApi.submitAsyncPptTask(paramsJson);
                 if (_result["code"].ToString() == "200")
                 {
+                    _mainWindow.CloseLoading();
                     _mainWindow.checkedMenu_7();
                     PPTAnnualReport.Visibility = Visibility.Visible;
                     PPTYearEnd1.Visibility = Visibility.Hidden;
@@ -819,6 +820,7 @@ namespace welmetix.Views
             json.Add("challenge", challenge3.Text);
             json.Add("experience", experience3.Text);
             json.Add("prospect", prospect3.Text);
+            pptOutlineModelList.Clear();
             JObject result = await RequestApi.getStreamOutlineYearEnd( json , "9");
         }
 
