@@ -3,7 +3,6 @@
 // wire formats of src/Api/Request.cs (DES-wrapped JSON, plain JSON, "data:" line streams).
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;

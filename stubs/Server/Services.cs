@@ -355,8 +355,11 @@ namespace StandInServer
             return Regex.Matches(text ?? "", @"[^。！？!?\.\r\n]+[。！？!?\.]?").Cast<Match>().Select(m => m.Value.Trim()).Where(s => s.Length > 0);
         }
 
-        private static string Heading(string sentence) => sentence.TrimEnd('。', '！', '？', '!', '?', '.').Length > 30
-            ? sentence.Substring(0, 30) : sentence.TrimEnd('。', '！', '？', '!', '?', '.');
+        private static string Heading(string sentence)
+        {
+            string heading = sentence.TrimEnd('。', '！', '？', '!', '?', '.');
+            return heading.Length > 30 ? heading.Substring(0, 30) : heading;
+        }
 
         private static List<KeyValuePair<string, int>> OutlineOfTopic(string topic)
         {
