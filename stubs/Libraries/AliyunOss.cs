@@ -1,7 +1,8 @@
 // Stand-in for the Aliyun.OSS SDK (not served by any registry): only the members welmetix calls.
 // PutObject keeps a copy of the file in a local folder under bucket/key (%TEMP%/oss by default,
-// or the folder named by the OSS_STANDIN_DIR environment variable); GeneratePresignedUri returns
-// the file:// URI of that copy, which a program on the same machine can read.
+// or the folder named by the OSS_STANDIN_DIR environment variable; characters that a file name
+// can't hold become '_'); GeneratePresignedUri returns the file:// URI of that copy, which a
+// program on the same machine can read.
 using System;
 using System.IO;
 
@@ -40,7 +41,17 @@ namespace Aliyun.OSS
 
         private string PathOf(string bucketName, string key)
         {
-            return Path.GetFullPath(Path.Combine(root, bucketName, key.TrimStart('/')));
+            // Each segment of the key is a folder or file name: characters that the file system
+            // forbids there (':' on Windows) become '_'; the '/' separators stay folders.
+            string[] segments = key.TrimStart('/').Split('/');
+            for (int i = 0; i < segments.Length; i++)
+            {
+                foreach (char c in Path.GetInvalidFileNameChars())
+                {
+                    segments[i] = segments[i].Replace(c, '_');
+                }
+            }
+            return Path.GetFullPath(Path.Combine(root, bucketName, string.Join(Path.DirectorySeparatorChar.ToString(), segments)));
         }
     }
 }
