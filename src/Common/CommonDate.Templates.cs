@@ -14,7 +14,7 @@ namespace welmetix.Common
     {
         private static readonly string templatePrefixUrl = APP.ServiceUrl("https://cdn.templates.example/ppt/");
 
-        public static string templateDatas = JsonConvert.SerializeObject(new JArray(
+        private static readonly JArray templates = new JArray(
             Template("101", "商务蓝调汇报.pptx", "1"),
             Template("102", "教学课件通用.pptx", "2"),
             Template("103", "科技未来发布会.pptx", "4"),
@@ -25,7 +25,9 @@ namespace welmetix.Common
             Template("108", "党政红色党课.pptx", "128"),
             Template("109", "医疗健康讲座.pptx", "256"),
             Template("110", "简约商务年终报告.pptx", "9"),
-            Template("111", "科技教育培训.pptx", "6")));
+            Template("111", "科技教育培训.pptx", "6"));
+
+        public static string templateDatas = JsonConvert.SerializeObject(templates);
 
         public static string templateTyps = JsonConvert.SerializeObject(new JArray(
             Type("1", "1", "商务"),
@@ -85,8 +87,7 @@ namespace welmetix.Common
 
         private static string TemplatesOfType(int code)
         {
-            JArray all = JArray.Parse(templateDatas);
-            return JsonConvert.SerializeObject(new JArray(all.Where(t => (int.Parse((string)t["applyType"]) & code) != 0)));
+            return JsonConvert.SerializeObject(new JArray(templates.Where(t => (int.Parse((string)t["applyType"]) & code) != 0)));
         }
     }
 }
