@@ -119,7 +119,7 @@ namespace welmetix
             try
             {
                 WebClient wc = new WebClient();
-                string ip = wc.DownloadString("http://api.ipify.org");
+                string ip = await wc.DownloadStringTaskAsync("http://api.ipify.org");
                 UserInfo.UpdateSettingString("ExternalIp",ip);
             }
             catch (Exception)

@@ -27,11 +27,14 @@ namespace welmetix.Tests
         }
 
         [Fact]
-        public async Task Login_with_an_empty_phone_is_refused_with_a_reason()
+        public async Task Login_with_an_empty_phone_or_a_code_that_was_not_sent_is_refused_with_a_reason()
         {
-            JObject result = JObject.Parse(await ServerFixture.LogIn(""));
-            Assert.NotEqual("0", result["status"].ToString());
-            Assert.NotEmpty(result["descinfo"].ToString());
+            foreach (string result in new[] { await ServerFixture.LogIn(""), await ServerFixture.LogIn("13800000004", "0000") })
+            {
+                JObject refused = JObject.Parse(result);
+                Assert.NotEqual("0", refused["status"].ToString());
+                Assert.NotEmpty(refused["descinfo"].ToString());
+            }
         }
 
         [Fact]

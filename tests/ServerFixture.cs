@@ -1,10 +1,12 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using welmetix.Api;
@@ -74,16 +76,32 @@ namespace welmetix.Tests
             system?.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(system, null);
         }
 
-        /// <summary>Signs in by SMS as LoginView does and keeps the user id as it does.</summary>
-        public static async Task<string> LogIn(string phone)
+        /// <summary>
+        /// Signs in by SMS as LoginView does, with the code that the server sends by SMS (it prints
+        /// it) or the one given, and keeps the user id as it does.
+        /// </summary>
+        public static async Task<string> LogIn(string phone, string typedCode = null)
         {
-            JObject code = await RequestApi.sendAuthCode(new JObject { { "telephone", phone }, { "signname", APP.CompanyZhName } });
+            TextWriter console = Console.Out;
+            var sms = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(sms));
+            JObject answer;
+            try
+            {
+                answer = await RequestApi.sendAuthCode(new JObject { { "telephone", phone }, { "signname", APP.CompanyZhName } });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Null(answer["authcode"]);
+            Match sent = Regex.Match(sms.ToString(), "SMS to " + phone + ": ([0-9]{4})");
+            Assert.True(sent.Success);
             JObject result = await RequestApi.thirdPartyLogin(new JObject
             {
-                { "name", "" }, { "authname", "" }, { "sex", "" }, { "authtype", "SMS" }, { "telephone", phone },
-                { "authpassword", phone == "" ? "" : phone + APP.AppId }, { "authunionid", phone + APP.CompanyName },
+                { "name", phone }, { "authname", phone }, { "sex", 0 }, { "authtype", "SMS" }, { "telephone", phone },
+                { "authpassword", typedCode ?? sent.Groups[1].Value }, { "authunionid", phone + APP.CompanyName },
             });
-            Assert.Matches("^[0-9]{4}$", code["authcode"].ToString());
             if (result["status"].ToString() == "0")
             {
                 SetSetting("userId", result["userid"].ToString());

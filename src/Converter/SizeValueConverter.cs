@@ -3,10 +3,11 @@
  * throws.
  */
 using System;
+using System.Windows.Data;
 
 namespace welmetix.Converter
 {
-    public class SizeValueConverter 
+    public class SizeValueConverter : IValueConverter
         {
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {

@@ -35,7 +35,7 @@ namespace welmetix.Models
                     //在父级中通过UI线程移除自己
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        (Parent as Panel).Children.Remove(this);
+                        panel.Children.Remove(this);
                     }));
                 }
             })

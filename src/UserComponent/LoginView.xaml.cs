@@ -22,7 +22,6 @@ namespace welmetix.UserComponent
     /// </summary>
     public partial class LoginView : System.Windows.Controls.UserControl
     {
-        private string code = "";
         private string url_wxLogin = "";
 
         ImageSource url_appLogin = null;
@@ -54,7 +53,7 @@ namespace welmetix.UserComponent
                 var loginInfo=await GetWxLoginInfo(wxLoginQrcode["ticket"].ToString(), wxLoginQrcode["senceid"].ToString());
                 string openid = loginInfo["openid"].ToString();
                 string unionid = loginInfo["unionid"].ToString();
-                if (loginInfo["openid"].ToString()!="")
+                if (loginInfo["openid"].ToString()!="" && timer.IsEnabled)
                 {
                     this._mainWindow.ShowLoadingLogin();
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -79,7 +78,7 @@ namespace welmetix.UserComponent
                 Console.WriteLine("param" + param.ToString());
                 var appLoginResult = await RequestApi.ScanLogin(param);
                 string status = appLoginResult["status"].ToString();
-                if (status == "0")
+                if (status == "0" && timer_appLogin.IsEnabled)
                 {
                     this._mainWindow.ShowLoadingLogin();
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -167,13 +166,16 @@ namespace welmetix.UserComponent
 
         public ImageSource GetQRCodeImage(string url)
         {
-            var qrGenerator = new QRCodeGenerator();
-            var qrCodeData = qrGenerator.CreateQrCode(url, QRCodeGenerator.ECCLevel.Q);
-            var qrCode = new QRCode(qrCodeData);
-            Bitmap bitmap = qrCode.GetGraphic(100);
-            IntPtr ptr = bitmap.GetHbitmap();
-            var result = Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            return result;
+            using (var qrGenerator = new QRCodeGenerator())
+            using (var qrCodeData = qrGenerator.CreateQrCode(url, QRCodeGenerator.ECCLevel.Q))
+            using (var qrCode = new QRCode(qrCodeData))
+            using (Bitmap bitmap = qrCode.GetGraphic(100))
+            {
+                IntPtr ptr = bitmap.GetHbitmap();
+                var result = Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                CreateEr.DeleteObject(ptr);
+                return result;
+            }
         }
 
         private async System.Threading.Tasks.Task<JObject> GetWxLoginQrcode()
@@ -243,11 +245,17 @@ namespace welmetix.UserComponent
                     string phone = phoneNumber.Text.Trim();
                     System.Threading.Thread task = new System.Threading.Thread(async () =>
                     {
-                        JObject param = new JObject();
-                        param.Add("telephone", phone);
-                        param.Add("signname", APP.CompanyZhName);
-                        var todos = await RequestApi.sendAuthCode(param);
-                        code = todos["authcode"].ToString();
+                        try
+                        {
+                            JObject param = new JObject();
+                            param.Add("telephone", phone);
+                            param.Add("signname", APP.CompanyZhName);
+                            await RequestApi.sendAuthCode(param);
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Windows.Application.Current.Dispatcher.Invoke(() => MessageBox.Show(ex.Message));
+                        }
                     });
                     task.Start();
                     int s = 60;
@@ -284,7 +292,8 @@ namespace welmetix.UserComponent
                 MessageBox.Show("请输入正确的手机号");
                 return;
             }
-            if (captcha.Text.Trim().Length != 4 || captcha.Text.Trim()!= code)
+            // 验证码由服务器在登录时校验
+            if (captcha.Text.Trim().Length != 4)
             {
                 MessageBox.Show("请输入正确的验证码");
                 return;
@@ -299,7 +308,7 @@ namespace welmetix.UserComponent
 
             param.Add("authtype", "SMS");
             param.Add("telephone", phoneNumber_);
-            param.Add("authpassword", phoneNumber_ + APP.AppId);
+            param.Add("authpassword", captcha.Text.Trim());
             param.Add("authunionid", phoneNumber_ + APP.CompanyName);
             var result = await RequestApi.thirdPartyLogin(param);
             if (result["status"].ToString() != "0")

@@ -67,7 +67,7 @@ namespace welmetix.UserComponent
             Uri uri = null;
             await Task.Run(() =>
             {
-                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second + "." + fileEXT, path);
+                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUnixTimeMilliseconds() + "." + fileEXT, path);
             });
             picture_1.Source = new BitmapImage(uri);
             Picture_1 = uri.ToString();
@@ -95,7 +95,7 @@ namespace welmetix.UserComponent
             Uri uri = null;
             await Task.Run(() =>
             {
-                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second + "." + fileEXT, path);
+                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUnixTimeMilliseconds() + "." + fileEXT, path);
             });
             picture_2.Source = new BitmapImage(uri);
             Picture_2 = uri.ToString();
@@ -123,7 +123,7 @@ namespace welmetix.UserComponent
             Uri uri = null;
             await Task.Run(() =>
             {
-                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUniversalTime().Second + "." + fileEXT, path);
+                uri = AliyunOssUtil.upload("web2/music/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + DateTimeOffset.Now.ToUnixTimeMilliseconds() + "." + fileEXT, path);
             });
             picture_3.Source = new BitmapImage(uri);
             Picture_3 = uri.ToString();

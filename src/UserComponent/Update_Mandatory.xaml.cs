@@ -47,6 +47,14 @@ namespace welmetix.UserComponent
 
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                // 下载失败：回到更新提示，不显示完成
+                this.showMandatoryUpdatePopup.Visibility = Visibility.Visible;
+                this.showDownloadPropress.Visibility = Visibility.Hidden;
+                MessageBox.Show(e.Error?.Message ?? "下载已取消");
+                return;
+            }
             this.showMandatoryUpdatePopup.Visibility = Visibility.Hidden;
             this.showDownloadPropress.Visibility = Visibility.Hidden;
             this.showDownloadComplete.Visibility = Visibility.Visible;
@@ -60,6 +68,7 @@ namespace welmetix.UserComponent
                 string currentProgramFile = Path.Combine(appRoot, APP.appid + ".exe");
                 string oldProgramFile = Path.Combine(appRoot, APP.appid + ".old");
                 _mainWindow.Close();
+                File.Delete(oldProgramFile);
                 File.Move(currentProgramFile, oldProgramFile);
                 File.Move(updateProgramFile, currentProgramFile);
                 // 启动主程序

@@ -255,7 +255,8 @@ namespace welmetix.UserComponent
             {
                 _mainWindow.CloseLoading();
                 MessageBox.Show("反馈已提交！", "");
-                _mainWindow.CloseReportPopup();
+                feedbackContent.Text = "";
+                feedbackTitle.Text = "";
             }
             else
             {

@@ -80,6 +80,11 @@ namespace welmetix.UserComponent
         public int papuo { get; set; }
 
         /// <summary>
+        /// Counts ClickPay's order requests; only the answer to the latest one is shown.
+        /// </summary>
+        private int payRequest;
+
+        /// <summary>
         /// Holds the value of Tools.GetTimeStamp(false) taken when the view is constructed.
         /// </summary>
         public int dseconds { get; set; }
@@ -483,11 +488,18 @@ namespace welmetix.UserComponent
             {
 
                 JObject orderRes;
+                int request = ++payRequest;
                 orderRes = await RequestApi.LianYunOrderPay(jObject);
+                if (request != payRequest)
+                {
+                    // A later plan or payment method was chosen meanwhile: its answer is shown.
+                    return;
+                }
                 if (orderRes != null)
                 {
                     // Only a status of "0" goes on to LYSDK_Pay, with dwAmount parsed as uint, and
-                    // a QR is shown only when nErrno is 0.
+                    // a QR is shown only when nErrno is 0; otherwise the old QR, which belongs to
+                    // the previous plan or method, is cleared and the failure is shown.
                     if (orderRes["status"].ToString().Equals("0"))
                     {
                         JObject data = (JObject)orderRes["data"];
@@ -501,23 +513,22 @@ namespace welmetix.UserComponent
                         {
                             string code_url = LYSDK_Pay.wszQrCode;
                             ToPay(code_url);
+                            return;
                         }
 
                     }
                 }
-                else
-                {
-                    // A null response is reported with a growl, and the QR image keeps whatever it
-                    // showed before.
-                    HandyControl.Controls.Growl.Info("获取支付二维码失败", "");
-                }
+                // A null response or a failed order is reported with a growl, and the old QR is
+                // cleared.
+                erImage.Source = null;
+                HandyControl.Controls.Growl.Info("获取支付二维码失败", "");
             }
         }
 
         /// <summary>
         /// The old image is cleared first, so an old code never stays visible; code_url is rendered
         /// through CreateEr.Create only when a userid is stored, and if that throws, the image
-        /// stays empty.
+        /// stays empty and the failure is shown.
         /// </summary>
         private void ToPay(string code_url)
         {
@@ -528,9 +539,9 @@ namespace welmetix.UserComponent
                 {
                     erImage.Source = CreateEr.Create(code_url);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    code_url = ex.Message;
+                    HandyControl.Controls.Growl.Info("获取支付二维码失败", "");
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace welmetix.Utils
             var filepath = openFileDialog.FileName;
             var filename = filepath.Substring(filepath.LastIndexOf(@"\") + 1);
             DateTime dt = DateTime.Now;
-            var httppath = AliyunOssUtil.upload("web2/" + mediaType + "/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + System.DateTimeOffset.Now.UtcDateTime.Second + "." + Type, filepath);
+            var httppath = AliyunOssUtil.upload("web2/" + mediaType + "/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + System.DateTimeOffset.Now.ToUnixTimeMilliseconds() + "." + Type, filepath);
             result.Add("FileName", filename.Split('.')[0]);
             result.Add("FileUrl",  httppath.ToString());
             return result;

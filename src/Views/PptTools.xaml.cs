@@ -350,7 +350,7 @@ namespace welmetix.Views
             Uri uri = null;
             try
             {
-                uri = AliyunOssUtil.upload("web2/music/" + time.Year.ToString() + "/" + time.Month.ToString() + "/" + time.Day.ToString() + "/" + APP.UserId + System.DateTimeOffset.Now.ToUniversalTime().Second + "/" + fileName, filePath);
+                uri = AliyunOssUtil.upload("web2/music/" + time.Year.ToString() + "/" + time.Month.ToString() + "/" + time.Day.ToString() + "/" + APP.UserId + System.DateTimeOffset.Now.ToUnixTimeMilliseconds() + "/" + fileName, filePath);
             }
             catch (Exception ex)
             {

@@ -31,6 +31,7 @@ namespace StandInServer
         private readonly Random random = new Random();
         private readonly Dictionary<string, User> usersByUnionId = new Dictionary<string, User>();
         private readonly Dictionary<string, User> usersById = new Dictionary<string, User>();
+        private readonly Dictionary<string, string> smsCodes = new Dictionary<string, string>();
         private readonly Dictionary<string, string> outlines = new Dictionary<string, string>();
         private readonly List<Work> works = new List<Work>();
         private readonly List<JObject> orders = new List<JObject>();
@@ -55,7 +56,8 @@ namespace StandInServer
                     case "SendAuthCode":
                         string authcode = random.Next(1000, 10000).ToString();
                         Console.WriteLine("SMS to " + param["telephone"] + ": " + authcode);
-                        return new JObject { ["status"] = "0", ["authcode"] = authcode };
+                        smsCodes[(string)param["telephone"] ?? ""] = authcode;
+                        return new JObject { ["status"] = "0" };
                     case "ThirdPartyLogin":
                         return Login(param);
                     case "WxLoginQrcodeV2":
@@ -246,6 +248,11 @@ namespace StandInServer
             if (password == "" || unionId == "" || ((string)param["authtype"] == "SMS" && telephone == ""))
             {
                 return new JObject { ["status"] = "1", ["descinfo"] = "手机号或密码不能为空" };
+            }
+            // An SMS login's password is the code sent to that phone, good once.
+            if ((string)param["authtype"] == "SMS" && !(smsCodes.TryGetValue(telephone, out string sent) && sent == password && smsCodes.Remove(telephone)))
+            {
+                return new JObject { ["status"] = "1", ["descinfo"] = "验证码错误" };
             }
             bool isFirstLogin = !usersByUnionId.TryGetValue(unionId, out User user);
             if (isFirstLogin)
