@@ -34,7 +34,7 @@ namespace welmetix.Api
             JObject paramJsoObj = Param.requestParam(cmd, param);
             HttpClientHandler clientHandler = new HttpClientHandler();
             clientHandler.Proxy = null;
-            HttpClient client = new HttpClient(clientHandler);
+            using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
             string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
 
@@ -94,7 +94,7 @@ namespace welmetix.Api
             i++;
             HttpClientHandler clientHandler = new HttpClientHandler();
             clientHandler.Proxy = null;
-            HttpClient client = new HttpClient(clientHandler);
+            using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
             string machineId = UserInfo.GetSettingString("machineId");
             string aeskey = "";
@@ -126,7 +126,7 @@ namespace welmetix.Api
         public static async Task<JObject> requestWorks(string requestUrl, string cmd, JObject param)
         {
             JObject paramJsoObj = Param.requestParam(cmd, param);
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
             string aa = "my" + requestUrl.Replace("c=", "|").Split(new[] { '|' })[1].Split(new[] { '&' })[0] + "wi";
@@ -150,7 +150,7 @@ namespace welmetix.Api
         public static async Task<JObject> requestAdvertisement(string requestUrl, string cmd, JObject param)
         {
             JObject paramJsoObj = Param.requestParam(cmd, param);
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
             StringContent httpContent = new StringContent(requestJsonStr, Encoding.UTF8, "application/json");
@@ -171,7 +171,7 @@ namespace welmetix.Api
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             clientHandler.Proxy = null;
-            HttpClient client = new HttpClient(clientHandler);
+            using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
             string machineId = UserInfo.GetSettingString("machineId");
             string aeskey = "";
@@ -202,7 +202,7 @@ namespace welmetix.Api
 
                 string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
                 string requestCon = DesUtil.Encrypt(requestJsonStr, "sqx" + url + "w");
@@ -230,7 +230,7 @@ namespace welmetix.Api
 
             string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
             string requestCon = DesUtil.Encrypt(requestJsonStr, "sqx" + url + "w");
@@ -240,10 +240,10 @@ namespace welmetix.Api
             request.Content = jsonContent;
 
 
-            var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
-            Stream stream = await response.Content.ReadAsStreamAsync();
+            using var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+            using Stream stream = await response.Content.ReadAsStreamAsync();
 
-            var reader = new StreamReader(stream, Encoding.UTF8);
+            using var reader = new StreamReader(stream, Encoding.UTF8);
             string line;
             if (cmd == "pptTaskStream")
             {
@@ -272,7 +272,7 @@ namespace welmetix.Api
             JObject paramJsoObj = Param.requestParamPPT(cmd, param);
             string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
             string requestCon = DesUtil.Encrypt(requestJsonStr, "sqx" + url + "w");
@@ -282,10 +282,10 @@ namespace welmetix.Api
             request.Content = jsonContent;
 
 
-            var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
-            Stream stream = await response.Content.ReadAsStreamAsync();
+            using var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+            using Stream stream = await response.Content.ReadAsStreamAsync();
 
-            var reader = new StreamReader(stream, Encoding.UTF8);
+            using var reader = new StreamReader(stream, Encoding.UTF8);
             string line;
             while ((line = await reader.ReadLineAsync()) != null)
             {
@@ -336,7 +336,7 @@ namespace welmetix.Api
         {
             HttpClientHandler clientHandler = new HttpClientHandler();
             clientHandler.Proxy = null;
-            HttpClient client = new HttpClient(clientHandler);
+            using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(param); ;
 
             StringContent httpContent = new StringContent(requestJsonStr, System.Text.Encoding.UTF8, "application/json");

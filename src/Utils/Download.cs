@@ -24,6 +24,21 @@ namespace welmetix.Utils
             }
           
         }
+        /// <summary>
+        /// WebView2运行时是否缺失：只有缺失时才提示下载
+        /// </summary>
+        public static bool WebViewRuntimeMissing()
+        {
+            try
+            {
+                return Microsoft.Web.WebView2.Core.CoreWebView2Environment.GetAvailableBrowserVersionString() == null;
+            }
+            catch (Microsoft.Web.WebView2.Core.WebView2RuntimeNotFoundException)
+            {
+                return true;
+            }
+        }
+
         public static async void DownloadWebViewRuntime(string url)
         {
             Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();

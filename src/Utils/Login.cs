@@ -17,7 +17,7 @@ namespace welmetix.Utils
 
         public static async Task<JObject> GetOpenid(string code)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             var url = "https://api.weixin.qq.com/sns/oauth2/access_token?appid=" + Common.APP.WXAppId + "&secret=" + Common.APP.WXAppSecret + "&code=" + code + "&grant_type=authorization_code";
 
@@ -30,7 +30,7 @@ namespace welmetix.Utils
 
         public static async Task<string> getUserName(string openid, string access_token)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             var url = "https://api.weixin.qq.com/sns/userinfo?access_token=" + access_token + "&openid=" + openid;
 

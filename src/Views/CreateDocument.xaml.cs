@@ -539,6 +539,12 @@ namespace welmetix.Views
             }
             catch (Exception ex)
             {
+                _mainWindow.CloseWebView2Loading();
+                if (!Utils.Download.WebViewRuntimeMissing())
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult result = System.Windows.MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {
@@ -691,6 +697,7 @@ namespace welmetix.Views
         {
             TemplateModel template = (sender as FrameworkElement).DataContext as TemplateModel;
             templateId = template.id;
+            Cover = template.coverLink;
         }
 
         public void Back()

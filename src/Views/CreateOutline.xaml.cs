@@ -217,6 +217,7 @@ namespace welmetix.Views
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                _mainWindow.CloseWebView2Loading();
             }
 
         }
@@ -335,6 +336,12 @@ namespace welmetix.Views
                 _mainWindow.CloseLoading();
                 return;
             }
+            else if (result["code"].ToString() != "200")
+            {
+                _mainWindow.CloseLoading();
+                MessageBox.Show(result["message"].ToString());
+                return;
+            }
             preSelect.Visibility = Visibility.Hidden;
             PPTOutline.Visibility = Visibility.Hidden;
             PPTTemplate.Visibility = Visibility.Visible;
@@ -346,6 +353,7 @@ namespace welmetix.Views
         {
             TemplateModel templateModel = (sender as FrameworkElement).DataContext as TemplateModel;
             templateId = templateModel.id;
+            Cover = templateModel.coverLink;
         }
 
         public void Back()
@@ -385,8 +393,14 @@ namespace welmetix.Views
                 PPTResult.Visibility = Visibility.Visible;
                 _mainWindow.JBImage.Visibility = Visibility.Hidden;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _mainWindow.CloseWebView2Loading();
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult result = MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {

@@ -214,6 +214,7 @@ namespace welmetix.Views
             catch (Exception ex)
             {
                 System.Windows.MessageBox.Show(ex.Message);
+                _mainWindow.CloseWebView2Loading();
             }
         }
         
@@ -337,6 +338,12 @@ namespace welmetix.Views
                         _mainWindow.CloseLoading();
                         return;
                     }
+                    else if (editOutlineResult["code"].ToString() != "200")
+                    {
+                        _mainWindow.CloseLoading();
+                        MessageBox.Show(editOutlineResult["message"].ToString());
+                        return;
+                    }
                     preSelect.Visibility = Visibility.Collapsed;
                     PPTOutline.Visibility = Visibility.Collapsed;
             PPTTemplate.Visibility = Visibility.Visible;
@@ -350,6 +357,7 @@ namespace welmetix.Views
             //使用Sender获取在列表中的实例，再获取本实例中的模板属性Id
             TemplateModel templateModel = (sender as FrameworkElement).DataContext as TemplateModel;
             templateId = templateModel.id;
+            Cover = templateModel.coverLink;
         }
 
         public void Back()
@@ -392,8 +400,14 @@ namespace welmetix.Views
                     PPTResult.Visibility = Visibility.Visible;
                     _mainWindow.JBImage.Visibility = Visibility.Collapsed;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _mainWindow.CloseWebView2Loading();
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult result = MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {

@@ -376,7 +376,7 @@ namespace welmetix.Views
                 file6.Text = fileName;
                 url6 = SelectedFileUrl;
             }
-            if (Tatget == "8")
+            else if (Tatget == "8")
             {
                 file8.Text = fileName;
             }
@@ -791,6 +791,7 @@ namespace welmetix.Views
 
             if (result["code"].ToString() != "200")
             {
+                _mainWindow.CloseLoading();
                 MessageBox.Show(result["message"].ToString());
                 return;
             }

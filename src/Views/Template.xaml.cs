@@ -144,6 +144,7 @@ namespace welmetix.Views
         {
             TemplateModel td = (sender as FrameworkElement).DataContext as TemplateModel;
             templateId = td.id;
+            cover = td.coverLink;
             pptName.Text = td.fileName;
             pptCover.Source = new BitmapImage(new Uri(td.cover, UriKind.Relative));
         }
@@ -454,8 +455,14 @@ namespace welmetix.Views
                 PPTResult.Visibility = Visibility.Visible;
                 _mainWindow.JBImage.Visibility = Visibility.Collapsed;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _mainWindow.CloseLoading();
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult result = MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {

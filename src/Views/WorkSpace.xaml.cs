@@ -356,6 +356,7 @@ namespace welmetix.Views
         {
             var datas = (sender as FrameworkElement).DataContext as TemplateModel;
             templateId = datas.id;
+            cover = datas.coverLink;
         }
 
         /// <summary>
@@ -449,6 +450,12 @@ namespace welmetix.Views
             catch (Exception e)
             {
                 // 处理异常
+                _mainWindow.CloseWebView2Loading();
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    System.Windows.MessageBox.Show(e.Message);
+                    return;
+                }
                 System.Windows.MessageBoxResult result = System.Windows.MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {

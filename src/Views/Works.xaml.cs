@@ -150,6 +150,7 @@ namespace welmetix.Views
             {
                 Console.WriteLine(err.Message);
                 _mainWindow.CloseWebView2Loading();
+                System.Windows.MessageBox.Show(err.Message);
             }
         }
         public static String pptName = "";
@@ -258,8 +259,13 @@ namespace welmetix.Views
                 PPTResult.Visibility = Visibility.Visible;
                 _mainWindow.JBImage.Visibility = Visibility.Collapsed;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult messageBoxResult = System.Windows.MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {

@@ -786,6 +786,11 @@ namespace welmetix.Views
             catch (Exception ex)
             {
                 _mainWindow.CloseWebView2Loading();
+                if (!Download.WebViewRuntimeMissing())
+                {
+                    System.Windows.MessageBox.Show(ex.Message);
+                    return;
+                }
                 MessageBoxResult result = System.Windows.MessageBox.Show("WebView缺少运行时环境，去下载MicrosoftEdgeWebview2Setup.exe安装文件", "提示", MessageBoxButton.OKCancel);
                 // 处理对话框的结果
                 if (result == MessageBoxResult.OK)
