@@ -76,13 +76,15 @@ namespace welmetix.Utils
                     { "code", APP.AdvertiseCode }
                 };
 
-                if (Convert.ToInt32(UserInfo.GetSettingString("Market")) == 6)
+                // 渠道未设置或不是数字时不上报
+                int.TryParse(UserInfo.GetSettingString("Market"), out int market);
+                if (market == 6)
                 {
                     
                     JObject req = await RequestApi.Advertisement(jObject);
                 }
                 //360广告：付费事件
-                else if (Convert.ToInt32(UserInfo.GetSettingString("Market")) == 7)
+                else if (market == 7)
                 {
 
                     JObject jObject2 = new JObject

@@ -42,7 +42,10 @@ namespace welmetix.Utils
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
-                DialogUtil.CloseLoadingUploadDialog();
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    DialogUtil.CloseLoadingUploadDialog();
+                });
 
                 throw;
             }

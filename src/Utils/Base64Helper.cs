@@ -51,9 +51,9 @@ namespace welmetix.Utils
         public static string Base64Decode(Encoding encodeType, string result)
         {
             string decode = string.Empty;
-            byte[] bytes = Convert.FromBase64String(result);
             try
             {
+                byte[] bytes = Convert.FromBase64String(result);
                 decode = encodeType.GetString(bytes);
             }
             catch

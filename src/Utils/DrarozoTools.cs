@@ -33,7 +33,7 @@ namespace welmetix.Utils
             if (saveFileDialog.ShowDialog().Value)
             {
                 var filepath = saveFileDialog.FileName;
-                WebClient client = new WebClient();
+                using WebClient client = new WebClient();
                 try
                 {
                     await client.DownloadFileTaskAsync(url, filepath);

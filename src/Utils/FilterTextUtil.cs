@@ -11,7 +11,7 @@ namespace welmetix.Utils
                           Replace("＃", ",").Replace("＄", "$").Replace("……", ",").
                           Replace("&", ",").Replace("＊", ",").Replace("《", ",").
                           Replace("》", ",").Replace("<", ",").Replace(">", ",").Replace("（", ",")
-                          .Replace("）", ",").Replace("＋", ",").Replace("—", ",").Replace("[：]", ",").Replace("？", ",").
+                          .Replace("）", ",").Replace("＋", ",").Replace("—", ",").Replace("：", ",").Replace("？", ",").
                           Replace("／", ",").Replace("｜", ",").Replace("[《]", ",").Replace("[》]", ",").
                           Replace("~", ",").Replace("!", ",")
                          .Replace("#", ",").Replace("＆", ",").Replace("&", ",").Replace("^", "")

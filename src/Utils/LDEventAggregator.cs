@@ -23,7 +23,7 @@ namespace welmetix.Utils
             set
             {
                 templateContent = value;
-                propertyChangedHandler_templateContent(templateContent);
+                propertyChangedHandler_templateContent?.Invoke(templateContent);
             }
         }
     }

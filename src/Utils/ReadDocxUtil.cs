@@ -24,9 +24,10 @@ namespace welmetix.Utils
                     }
                     fileStream.Close();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     fileStream.Close();
+                    throw;
                 }
             }
             return txt;

@@ -105,7 +105,7 @@ namespace welmetix.Utils
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
             openFileDialog.Title = APP.AppName + "-选择图片";
             openFileDialog.RestoreDirectory = true;
-            openFileDialog.Multiselect = true;
+            openFileDialog.Multiselect = false;
             openFileDialog.Filter = "图片|*.png;*.jpg;*.jpeg";
             System.Windows.Forms.DialogResult result = openFileDialog.ShowDialog();
             bool ok = result == System.Windows.Forms.DialogResult.OK;

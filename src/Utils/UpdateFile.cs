@@ -24,7 +24,7 @@ namespace welmetix.Utils
             var openFileDialog = new Microsoft.Win32.OpenFileDialog();
             openFileDialog.Title = APP.AppName + title;
             openFileDialog.RestoreDirectory = true;
-            openFileDialog.Multiselect = true;
+            openFileDialog.Multiselect = false;
             openFileDialog.Filter = Type + @"文件|*." + Type;
             if (!openFileDialog.ShowDialog().Value)
             {
@@ -35,7 +35,7 @@ namespace welmetix.Utils
             var filename = filepath.Substring(filepath.LastIndexOf(@"\") + 1);
             DateTime dt = DateTime.Now;
             var httppath = AliyunOssUtil.upload("web2/" + mediaType + "/" + dt.Year + "/" + dt.Month + "/" + dt.Day + "/" + APP.UserId + System.DateTimeOffset.Now.ToUnixTimeMilliseconds() + "." + Type, filepath);
-            result.Add("FileName", filename.Split('.')[0]);
+            result.Add("FileName", System.IO.Path.GetFileNameWithoutExtension(filename));
             result.Add("FileUrl",  httppath.ToString());
             return result;
         }
