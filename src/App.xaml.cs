@@ -28,7 +28,7 @@ namespace welmetix
             // 清楚浏览器后退快捷键Alt+←
             NavigationCommands.BrowseBack.InputGestures.Clear();
             //主程序入口
-            this.StartupUri = new Uri("Main.xaml", UriKind.Relative);
+            this.StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
         }
 
         private void App_Startup(object sender, StartupEventArgs e)
