@@ -97,8 +97,7 @@ namespace welmetix.Api
             using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
             string machineId = UserInfo.GetSettingString("machineId");
-            string aeskey = "";
-            aeskey = machineId[3].ToString() + machineId[7].ToString() + machineId[11].ToString() + machineId[15].ToString();
+            string aeskey = machineId[3].ToString() + machineId[7].ToString() + machineId[11].ToString() + machineId[15].ToString();
 
             string requestCon = DesUtil.Encrypt(requestJsonStr, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey);
             StringContent httpContent = new StringContent(requestCon, System.Text.Encoding.UTF8, "text/html");
@@ -108,8 +107,7 @@ namespace welmetix.Api
             string result = postStr.Content.ReadAsStringAsync().Result;
             string json = DesUtil.Decrypt(result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey);
 
-            JObject jsonMessObj = null;
-            jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
+            JObject jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
 
             return jsonMessObj;
         }
@@ -129,19 +127,18 @@ namespace welmetix.Api
             using HttpClient client = new HttpClient();
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
 
-            string aa = "my" + requestUrl.Replace("c=", "|").Split(new[] { '|' })[1].Split(new[] { '&' })[0] + "wi";
+            string key = "my" + requestUrl.Replace("c=", "|").Split(new[] { '|' })[1].Split(new[] { '&' })[0] + "wi";
 
-            string requestCon = DesUtil.Encrypt(requestJsonStr, aa);
+            string requestCon = DesUtil.Encrypt(requestJsonStr, key);
             StringContent httpContent = new StringContent(requestCon, System.Text.Encoding.UTF8, "application/json");
 
             //发起post同步请求，并拿到返回值
             HttpResponseMessage postStr = await client.PostAsync(requestUrl, httpContent);
             string result = postStr.Content.ReadAsStringAsync().Result;
             string data = JObject.Parse(result)["data"].ToString();
-            string json = DesUtil.Decrypt(data, aa);
+            string json = DesUtil.Decrypt(data, key);
 
-            JObject jsonMessObj = null;
-            jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
+            JObject jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
 
             return jsonMessObj;
         }
@@ -174,8 +171,7 @@ namespace welmetix.Api
             using HttpClient client = new HttpClient(clientHandler);
             string requestJsonStr = JsonConvert.SerializeObject(paramJsoObj);
             string machineId = UserInfo.GetSettingString("machineId");
-            string aeskey = "";
-            aeskey = machineId[3].ToString() + machineId[7].ToString() + machineId[11].ToString() + machineId[15].ToString();
+            string aeskey = machineId[3].ToString() + machineId[7].ToString() + machineId[11].ToString() + machineId[15].ToString();
 
             string requestCon = DesUtil.Encrypt(requestJsonStr, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey);
             StringContent httpContent = new StringContent(requestCon, System.Text.Encoding.UTF8, "text/html");
@@ -185,8 +181,7 @@ namespace welmetix.Api
             string result = postStr.Content.ReadAsStringAsync().Result;
             string json = DesUtil.Decrypt(result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey);
 
-            JObject jsonMessObj = null;
-            jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
+            JObject jsonMessObj = (JObject)JsonConvert.DeserializeObject(json);
 
             return jsonMessObj;
         }
@@ -337,7 +332,7 @@ namespace welmetix.Api
             HttpClientHandler clientHandler = new HttpClientHandler();
             clientHandler.Proxy = null;
             using HttpClient client = new HttpClient(clientHandler);
-            string requestJsonStr = JsonConvert.SerializeObject(param); ;
+            string requestJsonStr = JsonConvert.SerializeObject(param);
 
             StringContent httpContent = new StringContent(requestJsonStr, System.Text.Encoding.UTF8, "application/json");
 
@@ -345,8 +340,7 @@ namespace welmetix.Api
             HttpResponseMessage postStr = await client.PostAsync(requestUrl, httpContent);
             string result = postStr.Content.ReadAsStringAsync().Result;
 
-            JObject jsonMessObj = null;
-            jsonMessObj = (JObject)JsonConvert.DeserializeObject(result);
+            JObject jsonMessObj = (JObject)JsonConvert.DeserializeObject(result);
 
             return jsonMessObj;
         }

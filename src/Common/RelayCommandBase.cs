@@ -16,8 +16,7 @@ namespace welmetix.Common
 
         public bool CanExecute(object parameter)
         {
-            bool ret = false;
-            ret = DoCanExcute == null ? false : DoCanExcute(parameter);
+            bool ret = DoCanExcute == null ? false : DoCanExcute(parameter);
             return ret;
         }
 

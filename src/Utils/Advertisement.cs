@@ -11,13 +11,13 @@ namespace welmetix.Utils
     {
         public async static void AdFirstLogin(string isFirstLogin)
         {
-            string openid;
+            string marketSetting;
             try
             {
-                 openid = UserInfo.GetSettingString("Market");
+                 marketSetting = UserInfo.GetSettingString("Market");
 
 
-                int market = Convert.ToInt32(openid);
+                int market = Convert.ToInt32(marketSetting);
                 //首次登录，同步广告
                 if (isFirstLogin == "True")
                 {

@@ -19,13 +19,12 @@ namespace welmetix.Utils
         /// <returns></returns>
         public static string Encrypt(string text, string Key)
         {
-            var tempKey = Key;
             SymmetricAlgorithm des = new DESCryptoServiceProvider();
             des.Mode = CipherMode.ECB;
             des.Padding = PaddingMode.PKCS7;
 
 
-            des.Key = Encoding.UTF8.GetBytes(tempKey);
+            des.Key = Encoding.UTF8.GetBytes(Key);
 
             ICryptoTransform ct = des.CreateEncryptor();
 
@@ -46,13 +45,12 @@ namespace welmetix.Utils
         /// <returns></returns>
         public static string Decrypt(string ciphertext, string Key)
         {
-            var tempKey = Key;
             SymmetricAlgorithm des = new DESCryptoServiceProvider();
             des.Mode = CipherMode.ECB;
             des.Padding = PaddingMode.PKCS7;
            
 
-            des.Key = Encoding.UTF8.GetBytes(tempKey);
+            des.Key = Encoding.UTF8.GetBytes(Key);
 
             ICryptoTransform ct = des.CreateDecryptor(des.Key, des.IV);
             MemoryStream ms;

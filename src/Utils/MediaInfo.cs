@@ -18,9 +18,9 @@ namespace welmetix.Utils
                 FileInfo fileInfo = new FileInfo(path);
 
                 // 获取媒体文件大小
-                long determinateMediaSize = fileInfo.Length;
+                long mediaSize = fileInfo.Length;
 
-                double sizeInMegabytes = determinateMediaSize / 1048576.0;
+                double sizeInMegabytes = mediaSize / 1048576.0;
 
 
 

@@ -139,9 +139,7 @@ namespace welmetix.Utils
             //时间差
             TimeSpan t = end.Subtract(start);
 
-            long ret = (long)t.TotalSeconds;
-
-            return (int)ret;
+            return (int)t.TotalSeconds;
         }
 
         /// <summary>
