@@ -810,8 +810,7 @@ namespace welmetix
             ppt.Add("pageNo", 1);
             ppt.Add("pageSize", 10000);
             ppt.Add("taskId", "");
-            var response3 = await RequestApi.listPptTemplate(ppt);
-            var responseJson = response3;
+            var responseJson = await RequestApi.listPptTemplate(ppt);
             var dataJson = (JObject)responseJson["data"];
             var prefixUrl = responseJson["data"]["prefixUrl"].ToString();
             var data = (JArray)responseJson["data"]["record"];
@@ -838,8 +837,8 @@ namespace welmetix
                 );
             }
             UserInfo.UpdateSettingString("template", JsonConvert.SerializeObject(templateList));
-            var b = UserInfo.GetSettingString("template");
-            var a = (JArray)JsonConvert.DeserializeObject(b);
+            var templateJson = UserInfo.GetSettingString("template");
+            var templateArray = (JArray)JsonConvert.DeserializeObject(templateJson);
         }
 
         #region 风格模板
@@ -849,8 +848,7 @@ namespace welmetix
             ppt.Add("pageNo", 1);
             ppt.Add("pageSize", 10000);
             ppt.Add("taskId", "");
-            var response = await RequestApi.listTemplateLabel(ppt);
-            var responseJson = response;
+            var responseJson = await RequestApi.listTemplateLabel(ppt);
             var dataJson = (JObject)responseJson["data"];
             var data = (JArray)responseJson["data"]["record"];
             foreach (var e in data)
@@ -868,8 +866,8 @@ namespace welmetix
                 );
             }
             UserInfo.UpdateSettingString("templateType", JsonConvert.SerializeObject(templateTypeList));
-            var b = UserInfo.GetSettingString("templateType");
-            var a = (JArray)JsonConvert.DeserializeObject(b);
+            var templateTypeJson = UserInfo.GetSettingString("templateType");
+            var templateTypeArray = (JArray)JsonConvert.DeserializeObject(templateTypeJson);
         }
         #endregion
         #region 风格模板
@@ -879,8 +877,7 @@ namespace welmetix
             ppt.Add("pageNo", 1);
             ppt.Add("pageSize", 10000);
             ppt.Add("classifyCode", 256);
-            var response3 = await RequestApi.listPptTemplateByClassify(ppt);
-            var responseJson = response3;
+            var responseJson = await RequestApi.listPptTemplateByClassify(ppt);
             var dataJson = (JObject)responseJson["data"];
             var prefixUrl = responseJson["data"]["prefixUrl"].ToString();
             var data = (JArray)responseJson["data"]["record"];
@@ -904,7 +901,7 @@ namespace welmetix
                     )
                 );
             }
-            var b = JsonConvert.SerializeObject(templateList).ToString();
+            var templateJson = JsonConvert.SerializeObject(templateList);
         }
         #endregion
         
