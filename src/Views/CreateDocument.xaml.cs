@@ -524,8 +524,8 @@ namespace welmetix.Views
                 string appidString = "&appid=" + APP.AppId;
                 string platformString = "&platform=win";
                 string vipStatus = "&vipStatus=" + UserInfo.GetSettingString("vipStatus");
-                string type = "&type=0";
-                string url = baseUrl + connectString + appidString + platformString + vipStatus + type;
+                string typeString = "&type=0";
+                string url = baseUrl + connectString + appidString + platformString + vipStatus + typeString;
                 Console.WriteLine("url：" + baseUrl);
                 webView.CoreWebView2.Navigate(url);
 

@@ -66,10 +66,10 @@ namespace welmetix.Views
                 MessageBox.Show("请输入长文本！");
                 return;
             }
-            JObject param7 = new JObject();
-            param7.Add("outlineText", text.Text);
+            JObject requestParams = new JObject();
+            requestParams.Add("outlineText", text.Text);
             pptOutlineModelList.Clear();
-            await RequestApi.getStreamOutlineByOutline(param7, "7");
+            await RequestApi.getStreamOutlineByOutline(requestParams, "7");
         }
 
         private void MyClass_MyEvent(JObject result)
@@ -298,10 +298,10 @@ namespace welmetix.Views
                         break;
                 }
             }
-            JObject param1 = new JObject();
-            param1.Add("markDownStr", markDownStr);
-            param1.Add("outlineId", outlineId);
-            JObject result = await RequestApi.editOutline(param1);
+            JObject requestParams = new JObject();
+            requestParams.Add("markDownStr", markDownStr);
+            requestParams.Add("outlineId", outlineId);
+            JObject result = await RequestApi.editOutline(requestParams);
             if (result["code"].ToString() == "400")
             {
                 _mainWindow.CloseLoading();

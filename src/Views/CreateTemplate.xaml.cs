@@ -24,8 +24,7 @@ namespace welmetix.Views
 
         private void SelectedTemplate(object sender, RoutedEventArgs e)
         {
-            TemplateModel templateModel = (sender as FrameworkElement).DataContext as TemplateModel;
-            this.templateModel = templateModel;
+            this.templateModel = (sender as FrameworkElement).DataContext as TemplateModel;
         }
 
         private void Next(object sender, MouseButtonEventArgs e)

@@ -379,8 +379,8 @@ namespace welmetix.Views
             ppt_info.Add("pptName", mainIdea);
             JObject openppt = Param.requestParamPPT("pptTaskStream", ppt_info,"0");
             
-            string INCAS_title = "CHANGEME";
-            string user_token = DesUtil.Encrypt(openppt.ToString(), INCAS_title);
+            string key = "CHANGEME";
+            string user_token = DesUtil.Encrypt(openppt.ToString(), key);
             
             string encodedString = HttpUtility.UrlEncode(user_token, System.Text.Encoding.UTF8);
             string url1 = APP.PptWebUrl;

@@ -127,8 +127,7 @@ namespace welmetix.Views
             JObject data = new JObject();
             data.Add("filetype", "ppt");
             data.Add("fileid", MaterialModel.resourceid);
-            var dt = await Api.RequestApi.getOfficeSampleUrl(data);
-            var Model = dt;
+            var Model = await Api.RequestApi.getOfficeSampleUrl(data);
 
             var coverUrl = Model["file"][0]["coverurl"].ToString();
             var filename = Model["file"][0]["filename"].ToString();

@@ -195,17 +195,17 @@ namespace welmetix.Views
             }
             pptName_ = text.Text;
 
-            JObject resultData = new JObject();
-            resultData.Add("coverLink", "");
-            resultData.Add("isDemo", false);
-            resultData.Add("mainIdea", text.Text);
-            resultData.Add("outlineId", "");
-            resultData.Add("recordId", 0);
-            resultData.Add("templateId", 0);
+            JObject requestParams = new JObject();
+            requestParams.Add("coverLink", "");
+            requestParams.Add("isDemo", false);
+            requestParams.Add("mainIdea", text.Text);
+            requestParams.Add("outlineId", "");
+            requestParams.Add("recordId", 0);
+            requestParams.Add("templateId", 0);
 
             pptOutlineModelList.Clear();
 
-            await RequestApi.getStreamOutline(resultData, "3");
+            await RequestApi.getStreamOutline(requestParams, "3");
         }
 
         private void MyClass_MyEvent(JObject result)
@@ -509,13 +509,13 @@ namespace welmetix.Views
             string data = CommonDate.templateDatas;
 
             //JSON解析到JArray中
-            JArray x = (JArray)JsonConvert.DeserializeObject(data);
+            JArray jsonArray = (JArray)JsonConvert.DeserializeObject(data);
 
             //解析的JArray转化为 templateDatas集合
-            var score = x.ToObject<Collection<TemplateModel>>();
+            var allTemplates = jsonArray.ToObject<Collection<TemplateModel>>();
 
             // 使用 LINQ 查询筛选符合条件的项并添加到搜索后的集合中 IEnumerable
-            List<TemplateModel> templateDatas = score.Where(a => a.fileName.Contains(filtTemplateList.Text.Trim().ToString())).ToList();
+            List<TemplateModel> templateDatas = allTemplates.Where(a => a.fileName.Contains(filtTemplateList.Text.Trim().ToString())).ToList();
             searchTemplateDatas.AddRange(templateDatas);
 
             //模板真实列表隐藏

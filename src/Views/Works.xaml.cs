@@ -158,8 +158,8 @@ namespace welmetix.Views
         private void ReNamePPT(object sender, MouseButtonEventArgs e)
         {
             showReNamePopup.IsOpen = false;
-            WorksModel workJson = (sender as FrameworkElement).DataContext as WorksModel;
-            reNameWorks = workJson;
+            WorksModel work = (sender as FrameworkElement).DataContext as WorksModel;
+            reNameWorks = work;
             showReNamePopup.IsOpen = true;
             reName.Text = reNameWorks.pptName;
         }
@@ -202,15 +202,15 @@ namespace welmetix.Views
             {
                 return;
             }
-            WorksModel workJson = (sender as FrameworkElement).DataContext as WorksModel;
-            if (workJson == null)
+            WorksModel work = (sender as FrameworkElement).DataContext as WorksModel;
+            if (work == null)
             {
                 return;
             }
             JObject paramJson = new JObject();
-            paramJson.Add("id", workJson.id);
+            paramJson.Add("id", work.id);
             paramJson.Add("delFlag", 1);
-            paramJson.Add("pptName", workJson.pptName);
+            paramJson.Add("pptName", work.pptName);
             JObject resultJson = await RequestApi.editPptInfo(paramJson);
             if (resultJson["code"].ToString() == "200")
             {
@@ -227,12 +227,12 @@ namespace welmetix.Views
             // 查看PPT详情
             try
             {
-                WorksModel workJson = (sender as FrameworkElement).DataContext as WorksModel;
-                pptName = workJson.pptName;
+                WorksModel work = (sender as FrameworkElement).DataContext as WorksModel;
+                pptName = work.pptName;
 
                 JObject paramJson = new JObject();
-                paramJson.Add("taskId", workJson.taskId);
-                paramJson.Add("outlineId", workJson.outlineId);
+                paramJson.Add("taskId", work.taskId);
+                paramJson.Add("outlineId", work.outlineId);
                 paramJson.Add("pptName", pptName);
                 paramJson.Add("intensity", 0);
                 paramJson.Add("isNewFormat", false);

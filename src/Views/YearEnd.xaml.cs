@@ -508,9 +508,9 @@ namespace welmetix.Views
                 searchTemplateDatas.Clear();
                 String templatesJsonStr = CommonDate.templateDatas;
                 JArray jsonResult = (JArray)JsonConvert.DeserializeObject(templatesJsonStr);
-                System.Collections.ObjectModel.Collection<TemplateModel> model = jsonResult.ToObject<System.Collections.ObjectModel.Collection<TemplateModel>>();
-                List<TemplateModel> l1 = model.Where(a => a.fileName.Contains(filtTemplateList.Text.Trim().ToString())).ToList();
-                Microsoft.Expression.Drawing.Core.CommonExtensions.AddRange(searchTemplateDatas, l1);
+                System.Collections.ObjectModel.Collection<TemplateModel> allTemplates = jsonResult.ToObject<System.Collections.ObjectModel.Collection<TemplateModel>>();
+                List<TemplateModel> matchedTemplates = allTemplates.Where(a => a.fileName.Contains(filtTemplateList.Text.Trim().ToString())).ToList();
+                Microsoft.Expression.Drawing.Core.CommonExtensions.AddRange(searchTemplateDatas, matchedTemplates);
                 templateOfType.Visibility = Visibility.Hidden;
                 searchTemplateList.Visibility = Visibility.Visible;
                 beFiltTemplateList.ItemsSource = searchTemplateDatas;
