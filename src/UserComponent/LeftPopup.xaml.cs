@@ -39,7 +39,7 @@ namespace welmetix.UserComponent
         {
             showPhonePopup.IsOpen = false;
         }
-        private void ShowSetPopup(object sender, RoutedEventArgs e)
+        private void OpenOfficialSite(object sender, RoutedEventArgs e)
         {
             Menu1.IsChecked = true;
             Process.Start(APP.PptWebUrl_);

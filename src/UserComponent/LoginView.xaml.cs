@@ -24,7 +24,7 @@ namespace welmetix.UserComponent
     {
         private string url_wxLogin = "";
 
-        ImageSource url_appLogin = null;
+        ImageSource qrImage_appLogin = null;
 
         private string scene_id = "";
 
@@ -140,7 +140,7 @@ namespace welmetix.UserComponent
         private async void appLogin_Loaded(object sender, RoutedEventArgs e)
         {
             loading_app.Visibility = Visibility.Visible;
-            if (url_appLogin == null || loginUrl_expire_app.Visibility == Visibility.Visible)
+            if (qrImage_appLogin == null || loginUrl_expire_app.Visibility == Visibility.Visible)
             {
                 loginUrl_expire_app.Visibility = Visibility.Hidden;
                 JObject param = new JObject();
@@ -150,13 +150,13 @@ namespace welmetix.UserComponent
                 this.scene_id = scene_id;
                 var source = GetQRCodeImage(scene_id);
                 loginUrl_app.Source = source;
-                url_appLogin = source;
+                qrImage_appLogin = source;
                 timer_60_appLogin.Start();
                 loginUrl_expire_app.Visibility = Visibility.Hidden;
             }
             else
             {
-                loginUrl_app.Source = url_appLogin;
+                loginUrl_app.Source = qrImage_appLogin;
                 loginUrl_expire_app.Visibility = Visibility.Hidden;
             }
             loading_app.Visibility = Visibility.Hidden;
@@ -243,7 +243,7 @@ namespace welmetix.UserComponent
                 if (phoneNumber.Text.Trim().Length == 11)
                 {
                     string phone = phoneNumber.Text.Trim();
-                    System.Threading.Thread task = new System.Threading.Thread(async () =>
+                    System.Threading.Thread sendCodeThread = new System.Threading.Thread(async () =>
                     {
                         try
                         {
@@ -257,7 +257,7 @@ namespace welmetix.UserComponent
                             System.Windows.Application.Current.Dispatcher.Invoke(() => MessageBox.Show(ex.Message));
                         }
                     });
-                    task.Start();
+                    sendCodeThread.Start();
                     int s = 60;
                     var btn = sender as TextBlock;
                     string btnText = btn.Text.ToString();
@@ -384,7 +384,7 @@ namespace welmetix.UserComponent
         private async void refreshAppLoginUrl(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             Timer_AllStop_APP();
-            url_appLogin = null;
+            qrImage_appLogin = null;
             appLogin_Loaded(null, null);
         }
 
@@ -425,7 +425,7 @@ namespace welmetix.UserComponent
         }
         public void Clear_appLoginQrcode()
         {
-            url_appLogin = null;
+            qrImage_appLogin = null;
         }
 
         private void SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -156,8 +156,7 @@ namespace welmetix.UserComponent
             jsonObject.Add("type", "");
             jsonObject.Add("advice", reportContent.Text);
             jsonObject.Add("contact", contactInformation.Text);
-            string url = images;
-            jsonObject.Add("url", url);
+            jsonObject.Add("url", images);
             var result = await RequestApi.SendAdvice(jsonObject);
             if (result["info"].ToString() == "success")
             {

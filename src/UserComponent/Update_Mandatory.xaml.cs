@@ -26,14 +26,13 @@ namespace welmetix.UserComponent
             this.showDownloadComplete.Visibility = Visibility.Hidden;
 
             WebClient wc = new WebClient();
-            string url = "https://updates.example/windows/app/" + APP.appid + "_update.new";
-            string downloadUrl = url;
+            string downloadUrl = "https://updates.example/windows/app/" + APP.appid + "_update.new";
             string dir = Directory.GetCurrentDirectory();//应用程序的当前工作目录。
             string fileName = APP.appid + "_update.new";
-            string storeUri = Path.Combine(dir, APP.appid + "_update.new");
+            string storePath = Path.Combine(dir, APP.appid + "_update.new");
             wc.DownloadProgressChanged += wc_DownloadProgressChanged;
             wc.DownloadFileCompleted += wc_DownloadFileCompleted;
-            wc.DownloadFileAsync(new Uri(downloadUrl), storeUri, fileName);
+            wc.DownloadFileAsync(new Uri(downloadUrl), storePath, fileName);
             wc.Dispose();
         }
 

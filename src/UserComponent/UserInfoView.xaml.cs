@@ -93,9 +93,9 @@ namespace welmetix.UserComponent
             }
             else
             {
-                foreach (JObject i in response["history"])
+                foreach (JObject record in response["history"])
                 {
-                    RecordsOfConsumptionModle recordsOfConsumptionModle = new RecordsOfConsumptionModle(i["description"].ToString(), i["time"].ToString(),i["userid"].ToString(), i["fee"].ToString(), i["tradeno"].ToString(), i["type"].ToString());
+                    RecordsOfConsumptionModle recordsOfConsumptionModle = new RecordsOfConsumptionModle(record["description"].ToString(), record["time"].ToString(),record["userid"].ToString(), record["fee"].ToString(), record["tradeno"].ToString(), record["type"].ToString());
                     recordsOfConsumptionList.Add(recordsOfConsumptionModle);
                 }
                 recordsOfConsumption.ItemsSource = recordsOfConsumptionList;
@@ -230,8 +230,7 @@ namespace welmetix.UserComponent
             visibilityAboutUs.Visibility = Visibility.Collapsed;
 
 
-            RecordsOfConsumptionModle rt = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
-            recordsOfConsumptionModle = rt;
+            recordsOfConsumptionModle = (sender as FrameworkElement).DataContext as RecordsOfConsumptionModle;
             
 
         }
