@@ -368,7 +368,7 @@ namespace welmetix.UserComponent
             {
                 if (UserInfo.GetSettingString("vipendtime") == "0" || UserInfo.GetSettingString("userid") == "" || UserInfo.GetSettingString("userid") == null)
                 {
-                    price.Text = (double.Parse(data.promotionPrice) - 30).ToString();
+                    price.Text = (double.Parse(data.promotionPrice) - promotePrice).ToString();
 
                 }
                 else
